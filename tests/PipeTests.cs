@@ -29,6 +29,23 @@ namespace PipeTest.Tests
             }
         }
 
+        static (int, string) RunWithServer(params string[] args)
+        {
+            using (Process server = Start("WindowsShifter.dll"))
+            {
+                try
+                {
+                    Assert.Contains("Listening", server.StandardOutput.ReadLine());
+                    return RunClient(args);
+                }
+                finally
+                {
+                    server.Kill();
+                    server.WaitForExit();
+                }
+            }
+        }
+
         [Fact]
         public void NoArgumentsExitsOne()
         {
@@ -43,6 +60,24 @@ namespace PipeTest.Tests
             (int code, string output) = RunClient("left");
             Assert.Equal(1, code);
             Assert.Contains("timeout: ", output);
+        }
+
+        [Fact]
+        public void EveryReplyOkExitsZero()
+        {
+            (int code, string output) = RunWithServer("left", "right");
+            Assert.Equal(0, code);
+            Assert.Contains("response(left)=OK", output);
+            Assert.Contains("response(right)=OK", output);
+        }
+
+        [Fact]
+        public void EmptyMessageStopsBeforeTheNext()
+        {
+            (int code, string output) = RunWithServer("left", "", "right");
+            Assert.Equal(1, code);
+            Assert.Contains("response()=ERROR empty message", output);
+            Assert.DoesNotContain("message=right", output);
         }
     }
 }
