@@ -53,7 +53,7 @@ namespace PipeTest
         {
             ProgramShifterClientPipeTest client = new ProgramShifterClientPipeTest();
 
-            Console.WriteLine("args=" + args);
+            Console.WriteLine("args=" + string.Join(" ", args));
             // With no arguments the loop would never run and the process would end with code 0, so
             // this guard forces a failure code.
             if (args.Length < 1)

@@ -67,6 +67,7 @@ namespace PipeTest.Tests
         {
             (int code, string output) = RunWithServer("left", "right");
             Assert.Equal(0, code);
+            Assert.Contains("args=left right", output);
             Assert.Contains("response(left)=OK", output);
             Assert.Contains("response(right)=OK", output);
         }
